@@ -1,0 +1,4 @@
+public interface IGameEventListener
+{
+    void OnEventRaised();
+}
