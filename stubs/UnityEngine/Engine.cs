@@ -315,6 +315,17 @@ namespace UnityEngine
 
         internal static int Phase => phase;
 
+        /// <summary>
+        /// A coroutine waiting on one that just finished goes on at once.
+        /// </summary>
+        internal static void Finished(Coroutine routine)
+        {
+            foreach (var waiting in coroutines.Where(c => !c.done && c.wait == routine).ToList())
+            {
+                waiting.Advance();
+            }
+        }
+
         private static void SendMouseMessages()
         {
             GameObject hitObject = null;
@@ -430,6 +441,7 @@ namespace UnityEngine
                 if (stack.Count == 0)
                 {
                     done = true;
+                    Engine.Finished(this);
                     return;
                 }
                 IEnumerator top = stack.Peek();

@@ -501,7 +501,7 @@ namespace UnityEngine
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = t.Assembly == engine || (!field.IsInitOnly && !field.IsNotSerialized
+                    bool serialized = t.Assembly == engine || (!field.IsInitOnly && !field.Attributes.HasFlag(FieldAttributes.NotSerialized)
                         && (field.IsPublic || field.IsDefined(typeof(SerializeField)) || field.IsDefined(typeof(SerializeReference))));
                     if (serialized)
                     {
@@ -535,7 +535,7 @@ namespace UnityEngine
                 {
                     field.SetValue(target, Activator.CreateInstance(type));
                 }
-                else if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                else if (type.IsClass && type.Attributes.HasFlag(TypeAttributes.Serializable) && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                 {
                     field.SetValue(target, Activator.CreateInstance(type));
                 }

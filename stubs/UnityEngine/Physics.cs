@@ -240,5 +240,13 @@ namespace UnityEngine
             var local = new Vector3((float)((pos.x / Screen.width * 2.0 - 1.0) * tan * aspect), (float)((pos.y / Screen.height * 2.0 - 1.0) * tan), 1f);
             return new Ray(transform.position, transform.rotation * local);
         }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            double tan = Math.Tan(fieldOfView * Math.PI / 360.0);
+            double aspect = (double)Screen.width / Screen.height;
+            return new Vector3((float)((local.x / local.z / (tan * aspect) + 1.0) / 2.0 * Screen.width), (float)((local.y / local.z / tan + 1.0) / 2.0 * Screen.height), local.z);
+        }
     }
 }
