@@ -268,7 +268,7 @@ public class LevelScene
         return child;
     }
 
-    private static Card NewCard(string name, Material material, bool jump, bool sturdy, bool climb, params Direction[] directions)
+    public static Card NewCard(string name, Material material, bool jump, bool sturdy, bool climb, params Direction[] directions)
     {
         var card = ScriptableObject.CreateInstance<Card>();
         card.name = name;
