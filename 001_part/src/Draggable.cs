@@ -17,9 +17,9 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     {
         Debug.Log("OnBeginDrag");
         placeholder = new GameObject();
-        // The placeholder goes to the grandparent, where the dragged item also moves during the
-        // drag.
-        placeholder.transform.SetParent(this.transform.parent.parent);
+        // The placeholder keeps the item's slot in its layout, while the dragged item moves to the
+        // grandparent during the drag.
+        placeholder.transform.SetParent(this.transform.parent);
         LayoutElement le = placeholder.AddComponent<LayoutElement>();
         le.preferredWidth = this.GetComponent<LayoutElement>().preferredWidth;
         le.preferredHeight = this.GetComponent<LayoutElement>().preferredHeight;
