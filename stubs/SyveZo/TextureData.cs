@@ -180,22 +180,21 @@ namespace SyveZo
     }
 
     /// <summary>
-    /// A set of points, in the order they were added.
+    /// A set of points, in the order they were added. Its border (the points with a neighbour up,
+    /// down, left or right outside it) is found when the area is made; Remove takes a point out of
+    /// every list.
     /// </summary>
     public class Area
     {
-        private readonly List<Vector2Int> points = new List<Vector2Int>();
-        private readonly HashSet<Vector2Int> set = new HashSet<Vector2Int>();
+        private readonly List<Vector2Int> points;
+        private readonly HashSet<Vector2Int> set;
 
         public Area(IEnumerable<Vector2Int> points)
         {
-            foreach (var point in points)
-            {
-                if (set.Add(point))
-                {
-                    this.points.Add(point);
-                }
-            }
+            set = new HashSet<Vector2Int>();
+            this.points = points.Where(set.Add).ToList();
+            BorderPoints = this.points.Where(p => Neighbours(p).Any(n => !set.Contains(n))).ToList();
+            PointsWithoutBorders = this.points.Except(BorderPoints).ToList();
         }
 
         public static Area CreateFromRect(RectInt rect)
@@ -212,13 +211,8 @@ namespace SyveZo
         }
 
         public IReadOnlyList<Vector2Int> Points => points;
-
-        /// <summary>
-        /// The points with a neighbour up, down, left or right outside the area.
-        /// </summary>
-        public List<Vector2Int> BorderPoints => points.Where(IsBorder).ToList();
-
-        public List<Vector2Int> PointsWithoutBorders => points.Where(p => !IsBorder(p)).ToList();
+        public List<Vector2Int> BorderPoints { get; }
+        public List<Vector2Int> PointsWithoutBorders { get; }
 
         public Vector2Int Centroid => new Vector2Int(
             Mathf.RoundToInt((float)points.Average(p => p.x)),
@@ -231,13 +225,17 @@ namespace SyveZo
             if (set.Remove(point))
             {
                 points.Remove(point);
+                BorderPoints.Remove(point);
+                PointsWithoutBorders.Remove(point);
             }
         }
 
-        private bool IsBorder(Vector2Int p)
+        private static IEnumerable<Vector2Int> Neighbours(Vector2Int p)
         {
-            return !set.Contains(new Vector2Int(p.x + 1, p.y)) || !set.Contains(new Vector2Int(p.x - 1, p.y))
-                || !set.Contains(new Vector2Int(p.x, p.y + 1)) || !set.Contains(new Vector2Int(p.x, p.y - 1));
+            yield return new Vector2Int(p.x + 1, p.y);
+            yield return new Vector2Int(p.x - 1, p.y);
+            yield return new Vector2Int(p.x, p.y + 1);
+            yield return new Vector2Int(p.x, p.y - 1);
         }
     }
 
