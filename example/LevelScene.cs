@@ -280,11 +280,12 @@ public class LevelScene
         return card;
     }
 
-    private static Level NewLevel(string name, Level.LevelType type, Level.LevelType portalOne, Level.LevelType portalTwo)
+    public static Level NewLevel(string name, Level.LevelType type, Level.LevelType portalOne, Level.LevelType portalTwo, Level.LevelLocation location = Level.LevelLocation.Any)
     {
         var level = ScriptableObject.CreateInstance<Level>();
         level.name = name;
         level.type = type;
+        level.location = location;
         level.portalOne = portalOne;
         level.portalTwo = portalTwo;
         return level;

@@ -83,10 +83,7 @@ public class MapTests : GameTest
             new Pair<Vector2Int>(new Vector2Int(1, 1), new Vector2Int(0, 0)),
             new Pair<Vector2Int>(new Vector2Int(1, 1), new Vector2Int(-1, 4))
         };
-        var level = ScriptableObject.CreateInstance<Level>();
-        level.type = Level.LevelType.Basic;
-        level.portalOne = Level.LevelType.Hard;
-        level.portalTwo = Level.LevelType.Basic;
+        var level = LevelScene.NewLevel("Basic", Level.LevelType.Basic, Level.LevelType.Hard, Level.LevelType.Basic);
         scene.gameWorlds.worlds[0].levels.Add(level);
 
         var mapObject = new MapObject(node, paths, children, scene.gameWorlds, false, Level.LevelLocation.First);
@@ -106,15 +103,7 @@ public class MapTests : GameTest
     public void LevelIsChosenByTypeLocationAndPortals()
     {
         var scene = new LevelScene();
-        Level Make(Level.LevelType type, Level.LevelLocation location, Level.LevelType one, Level.LevelType two)
-        {
-            var level = ScriptableObject.CreateInstance<Level>();
-            level.type = type;
-            level.location = location;
-            level.portalOne = one;
-            level.portalTwo = two;
-            return level;
-        }
+        Level Make(Level.LevelType type, Level.LevelLocation location, Level.LevelType one, Level.LevelType two) => LevelScene.NewLevel(type.ToString(), type, one, two, location);
         var fits = Make(Level.LevelType.Hard, Level.LevelLocation.Second, Level.LevelType.Basic, Level.LevelType.Hard);
         var alsoFits = Make(Level.LevelType.Hard, Level.LevelLocation.Any, Level.LevelType.Basic, Level.LevelType.Hard);
         var world = scene.gameWorlds.worlds[0];
@@ -158,12 +147,7 @@ public class MapTests : GameTest
             s.mapRunner.graph.Output("Paths", paths.ToArray());
             foreach (var location in new[] { Level.LevelLocation.First, Level.LevelLocation.Second })
             {
-                var level = ScriptableObject.CreateInstance<Level>();
-                level.name = location.ToString();
-                level.type = Level.LevelType.Basic;
-                level.location = location;
-                level.portalOne = Level.LevelType.Basic;
-                s.gameWorlds.worlds[0].levels.Add(level);
+                s.gameWorlds.worlds[0].levels.Add(LevelScene.NewLevel(location.ToString(), Level.LevelType.Basic, Level.LevelType.Basic, Level.LevelType.None, location));
             }
             s.gameWorlds.worlds[0].levels.RemoveAll(l => l.name == "Level_Basic");
         });

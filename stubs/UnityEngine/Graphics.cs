@@ -88,7 +88,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class MeshRenderer : Renderer
@@ -130,7 +129,6 @@ namespace UnityEngine
 
         public void Play(string stateName) => playing = stateName;
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
     }
 
     public class AudioClip : Object
@@ -146,10 +144,8 @@ namespace UnityEngine
     /// </summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public List<AudioClip> played { get; } = new List<AudioClip>();
 
-        public void Play() => played.Add(clip);
         public void PlayOneShot(AudioClip clip) => played.Add(clip);
     }
 

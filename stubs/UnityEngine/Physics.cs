@@ -205,7 +205,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
     }
 
     public enum DepthTextureMode
