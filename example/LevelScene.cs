@@ -96,7 +96,8 @@ public class LevelScene
     public void Build()
     {
         blocks.Clear();
-        state = new GameObject("GameStateManager").AddComponent<GameStateManager>();
+        new GameObject("GameStateManager").AddComponent<GameStateManager>();
+        state = GameStateManager.instance;
 
         var audio = new GameObject("AudioManager");
         var clips = new List<AudioClip> { AudioClip.Create("Turn", 1, 1, 44100, false), AudioClip.Create("Forward", 1, 1, 44100, false), AudioClip.Create("Backward", 1, 1, 44100, false) };
