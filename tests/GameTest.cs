@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SyveZo.ScriptGraph;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -53,6 +54,21 @@ public abstract class GameTest : IDisposable
             Engine.RunFrame();
         }
         Assert.True(done(), "not reached in " + maxFrames + " frames");
+    }
+
+    /// <summary>
+    /// Runs a graph through a ScriptGraphRunner with a static seed and returns its named outputs.
+    /// </summary>
+    protected static IReadOnlyDictionary<string, object> Run(Graph graph, int seed = 1)
+    {
+        var runner = new GameObject("Runner").AddComponent<ScriptGraphRunner>();
+        runner.graph = graph;
+        runner.SetStaticSeed(seed);
+        IReadOnlyDictionary<string, object> result = null;
+        runner.OnProcessed += output => result = output;
+        runner.RunAsync();
+        Engine.RunFrame();
+        return result;
     }
 
     /// <summary>

@@ -174,15 +174,11 @@ public class MapTests : GameTest
     [Fact]
     public void ConnectionCenterPointsAreTheTruncatedMidpoints()
     {
-        var runner = new GameObject("Runner").AddComponent<ScriptGraphRunner>();
-        runner.graph = new Graph();
-        var node = runner.graph.Add(new ConnectionCenterPointsNode());
-        runner.graph.SetValue(node, "Connections", new[] { new Pair<Vector2Int>(new Vector2Int(0, 0), new Vector2Int(-3, 3)), new Pair<Vector2Int>(new Vector2Int(2, 3), new Vector2Int(4, 6)), new Pair<Vector2Int>(new Vector2Int(1, 2), new Vector2Int(1, 2)) });
-        runner.graph.Output("Centers", node, "Center Points");
-        IReadOnlyDictionary<string, object> result = null;
-        runner.OnProcessed += output => result = output;
-        runner.RunAsync();
-        Engine.RunFrame();
+        var graph = new Graph();
+        var node = graph.Add(new ConnectionCenterPointsNode());
+        graph.SetValue(node, "Connections", new[] { new Pair<Vector2Int>(new Vector2Int(0, 0), new Vector2Int(-3, 3)), new Pair<Vector2Int>(new Vector2Int(2, 3), new Vector2Int(4, 6)), new Pair<Vector2Int>(new Vector2Int(1, 2), new Vector2Int(1, 2)) });
+        graph.Output("Centers", node, "Center Points");
+        var result = Run(graph);
 
         Assert.Equal(new[] { new Vector2Int(-1, 1), new Vector2Int(3, 4), new Vector2Int(1, 2) }, (Vector2Int[])result["Centers"]);
     }

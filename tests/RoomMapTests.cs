@@ -14,18 +14,6 @@ using Xunit;
 /// </summary>
 public class RoomMapTests : GameTest
 {
-    public static IReadOnlyDictionary<string, object> Run(Graph graph, int seed = 1)
-    {
-        var runner = new GameObject("Runner").AddComponent<ScriptGraphRunner>();
-        runner.graph = graph;
-        runner.SetStaticSeed(seed);
-        IReadOnlyDictionary<string, object> result = null;
-        runner.OnProcessed += output => result = output;
-        runner.RunAsync();
-        Engine.RunFrame();
-        return result;
-    }
-
     private static bool Reachable(MapRoom from, MapRoom to)
     {
         var seen = new HashSet<MapRoom> { from };

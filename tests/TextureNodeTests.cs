@@ -41,7 +41,7 @@ public class TextureNodeTests : GameTest
         {
             graph.Output(output, node, output);
         }
-        return RoomMapTests.Run(graph);
+        return Run(graph);
     }
 
     [Fact]
@@ -109,7 +109,7 @@ public class TextureNodeTests : GameTest
         graph.SetValue(many, "Circle Draw Color", Ring);
         graph.Output("Texture", many, "Texture");
         graph.Output("Placements", many, "Placements");
-        var output = RoomMapTests.Run(graph);
+        var output = Run(graph);
         var texture = (TextureData)output["Texture"];
         var placements = (Vector2Int[])output["Placements"];
 

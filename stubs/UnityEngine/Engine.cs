@@ -67,7 +67,7 @@ namespace UnityEngine
             phase++;
             foreach (var routine in coroutines.ToList())
             {
-                if (!routine.done && routine.Ready(phase))
+                if (!routine.done && routine.Ready())
                 {
                     routine.Advance();
                 }
@@ -414,7 +414,7 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool Ready(int phase)
+        internal bool Ready()
         {
             if (owner.destroyed)
             {
