@@ -131,6 +131,17 @@ public class PlayCardTests : GameTest
     }
 
     [Fact]
+    public void LadderApproachedFromTheSideIsSteppedOverAlongTheFacing()
+    {
+        var scene = StartWith(s => LevelScene.NewCard("Two Right", null, false, false, false, Direction.Right, Direction.Right), s => Replace(s, s.wallPrefab, 1, 1, "Ladder"));
+
+        Play(scene, scene.hand.cardsInHand[0]);
+
+        Assert.Equal(new Vector3(2, 1, 1), scene.player.transform.position);
+        Assert.Equal(10, scene.gameManager.health);
+    }
+
+    [Fact]
     public void JumpCardCrossesAGap()
     {
         var scene = StartWith(s => s.leap, s =>
@@ -180,6 +191,20 @@ public class PlayCardTests : GameTest
     }
 
     [Fact]
+    public void SecondCardOnTheSameMouseSideChecksWallsAlongItsTurnedPath()
+    {
+        var scene = StartWith(s => s.freeCard, s => Replace(s, s.wallPrefab, -2, 1));
+
+        Play(scene, scene.hand.cardsInHand[0], -0.5f, 0.2f);
+        Assert.Equal(new Vector3(-1, 1, 1), scene.player.transform.position);
+
+        Play(scene, FreeCard(scene), -0.5f, 0.2f);
+
+        Assert.Equal(new Vector3(-1, 1, 1), scene.player.transform.position);
+        Assert.Equal(9, scene.gameManager.health);
+    }
+
+    [Fact]
     public void FMirrorsThePathAndRotateTurnsIt()
     {
         var scene = StartWith(s => s.turn);
@@ -199,6 +224,23 @@ public class PlayCardTests : GameTest
         scene.guide.RotateMovementLeft();
         Confirm(scene);
         Assert.Equal(new Vector3(-1, 1, 2), scene.player.transform.position);
+    }
+
+    [Fact]
+    public void ClickOnAnotherCardDuringAPreviewIsIgnored()
+    {
+        var scene = StartWith(s => LevelScene.NewCard("Two Right", null, false, false, false, Direction.Right, Direction.Right));
+        GameObject card = scene.hand.cardsInHand[0];
+        GameObject free = FreeCard(scene);
+
+        Pick(scene, card);
+        Click(free);
+        Engine.RunFrame();
+        Confirm(scene);
+        RunUntil(() => card == null);
+
+        Assert.Equal(new Vector3(2, 1, 1), scene.player.transform.position);
+        Assert.Contains(free, scene.hand.cardsAll);
     }
 
     [Fact]

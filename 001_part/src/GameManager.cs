@@ -37,11 +37,11 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Lets the player place and walk the card's path; once walked, the card is discarded and the
-    /// turn ends. A cancelled card stays in the hand.
+    /// turn ends. A cancelled card stays in the hand. A click while another card is placed is ignored.
     /// </summary>
     public IEnumerator PlayCard(GameObject cardObject)
     {
-        if (isAnimatingCard || playerGuide.playerIsMoving)
+        if (isAnimatingCard || playerGuide.playerIsMoving || playerGuide.currentStage != PlayerGuide.TurnStages.CardPick)
         {
             yield break;
         }

@@ -788,7 +788,7 @@ public class PlayerGuide : MonoBehaviour
 
     /// <summary>
     /// Goes up one guideY at a time while something is ahead. Once the way is clear, it adds an
-    /// upside-down arrow cell two units below and steps one unit along world +z, onto the block
+    /// upside-down arrow cell two units below and steps one unit along its facing, onto the block
     /// below.
     /// </summary>
     public void LadderCheck()
@@ -811,9 +811,9 @@ public class PlayerGuide : MonoBehaviour
                 guideBlock.GetComponent<BoxCollider>().enabled = false;
                 MovementBlocks.Add(guideBlock);
                 AddPathMarker(guideBlock, ArrowBlockPathObject, 180, new Vector3(0, 0, 0));
-                // Vector3.forward is world +z whatever the facing, and the floor ray is only 1
+                // Steps along the guide's facing, as the check ray looks. The floor ray is only 1
                 // long. If nothing is hit, floor.transform is null and this throws.
-                transform.position += Vector3.forward;
+                transform.position += transform.TransformDirection(Vector3.forward);
 
                 Ray floorRay = new Ray(transform.position, transform.TransformDirection(Vector3.down));
                 RaycastHit floor;
@@ -1441,6 +1441,7 @@ public class PlayerGuide : MonoBehaviour
 
         if (!GuideMoved)
         {
+            rotationForPlayerMovements.Clear(); //clear our rotations for when moves them
             Movements = RotateMovesAroundPlayer(OriginalMovements, FindMouseOnScreen()); //conforms to camera after roadtion
             GuideMoved = true;
             MoveGuide();
