@@ -101,6 +101,36 @@ public class SmallPartsTests : GameTest
     }
 
     [Fact]
+    public void DraggingIntoASecondAreaPlacesTheItemByPointerX()
+    {
+        var canvas = new GameObject("Canvas").transform;
+        var deck = new GameObject("Deck").AddComponent<DropArea>();
+        deck.transform.SetParent(canvas);
+        var trash = new GameObject("Trash").AddComponent<DropArea>();
+        trash.transform.SetParent(canvas);
+        var fire = Item("Fire", deck.transform, 0).GetComponent<Draggable>();
+        Item("Ice", deck.transform, 100);
+        var bolt = Item("Bolt", deck.transform, 200).GetComponent<Draggable>();
+        Item("Heal", deck.transform, 300);
+        Item("Old1", trash.transform, 500);
+        Item("Old2", trash.transform, 600);
+
+        foreach (var (item, x) in new[] { (fire, 550f), (bolt, 700f) })
+        {
+            var drag = new PointerEventData(null) { pointerDrag = item.gameObject, position = new Vector2(x, 0) };
+            item.OnBeginDrag(drag);
+            trash.OnPointerEnter(drag);
+            item.OnDrag(drag);
+            trash.OnDrop(drag);
+            item.OnEndDrag(drag);
+            Engine.RunFrame();
+        }
+
+        Assert.Equal("Ice,Heal", Names(deck.transform));
+        Assert.Equal("Old1,Fire,Old2,Bolt", Names(trash.transform));
+    }
+
+    [Fact]
     public void SkyboxIsPickedByTheDropdownAndTurnsWithTime()
     {
         var skyboxes = new[] { new Material(Shader.Find("Skybox")), new Material(Shader.Find("Skybox")) };

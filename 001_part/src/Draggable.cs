@@ -44,8 +44,12 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         
         this.transform.position = eventData.position;
 
-        // Defaults to the end, so an item dragged right of every child goes last.
-        int newSiblingIndex = lastParent.childCount;
+        // The placeholder follows the layout under the pointer.
+        if (placeholder.transform.parent != placeholderParent)
+            placeholder.transform.SetParent(placeholderParent);
+
+        // Defaults to the end of that layout, so an item dragged right of every child goes last.
+        int newSiblingIndex = placeholderParent.childCount;
 
         Debug.Log("OnDrag - new location: " + newSiblingIndex);
 
