@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Plugins.SyveZo.MapGraph;
 using SyveZo;
 using SyveZo.DataStructures;
@@ -48,6 +49,29 @@ public class RoomMapTests : GameTest
         Assert.True(Reachable(start, boss));
         Assert.True(Pixel(texture, boss.Bounds.center).IsEqualTo(Color.magenta));
         Assert.Contains(texture.Colors, c => c.IsEqualTo(RoomMapGraph.ExitColor));
+    }
+
+    [Fact]
+    public void SmallGridRunsThroughTheWholeGraphWithEveryRoomDrawn()
+    {
+        var settings = RoomMapGraph.Settings().Set("RoomsGridSize", 3).Set("RoomsMaxSize", new Vector2Int(2, 2)).Set("MapMargin", 4);
+        var output = Run(RoomMapGraph.Build(settings), 1);
+        var texture = (TextureData)output["Texture"];
+
+        Assert.All(((MapData)output["MapData"]).Rooms, room => Assert.NotEqual(0, Pixel(texture, room.Bounds.position + Vector2Int.one).a));
+    }
+
+    [Fact]
+    public void PathFixerPreviewShowsTheRouteToTheBossInThePathColour()
+    {
+        var graph = new Graph();
+        var fixer = graph.Add(new MapDataPathFixer());
+        graph.SetValue(fixer, "MapData", MapData(3));
+        graph.SetValue(fixer, "Path Room Color", RoomMapGraph.VisitedColor);
+        Run(graph);
+
+        var preview = (TextureData)typeof(MapDataPathFixer).GetField("textureData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fixer);
+        Assert.Contains(preview.Colors, c => c.IsEqualTo(RoomMapGraph.VisitedColor));
     }
 
     private static BspTree Tree(int seed)

@@ -69,7 +69,8 @@ namespace SyveZo.MapGraph
                 {
                     var lowerRoom = FindLowerRoom(mapData, room);
 
-                    ConnectToLowerRoom(room, lowerRoom, mapData);
+                    if(lowerRoom != null)
+                        ConnectToLowerRoom(room, lowerRoom, mapData);
                 }
 
                 pobRoom.Exits.Remove(exit);
@@ -126,7 +127,9 @@ namespace SyveZo.MapGraph
                     if (room2Exit.Exits.Count == 1 && room2Exit.Exits[0].ExitRoom == mapRoom)
                     {
                         var lowerRoom = mapRoom.Bounds.y <= room2Exit.Bounds.y ? mapRoom : room2Exit;
-                        ConnectToLowerRoom(lowerRoom, FindLowerRoom(mapData, lowerRoom), mapData);
+                        var room3 = FindLowerRoom(mapData, lowerRoom);
+                        if(room3 != null)
+                            ConnectToLowerRoom(lowerRoom, room3, mapData);
                     }
                 }
             }
@@ -161,10 +164,10 @@ namespace SyveZo.MapGraph
             // condition as the passes above.
             foreach (var mapRoom in mapData.Rooms.Where(x => x.Exits.Count == 0))
             {
-                // FindLowerRoom returns null for a room in the bottom row, and ConnectToLowerRoom
-                // does not handle null.
-                if (mapData.Rooms[0].Bounds.y != 0)
-                    ConnectToLowerRoom(mapRoom, FindLowerRoom(mapData, mapRoom), mapData);
+                // FindLowerRoom returns null for a room in the bottom row, which gets no link.
+                var lowerRoom = FindLowerRoom(mapData, mapRoom);
+                if (mapData.Rooms[0].Bounds.y != 0 && lowerRoom != null)
+                    ConnectToLowerRoom(mapRoom, lowerRoom, mapData);
             }
 
             // Each pass targets one empty, non-boss room. A first POI is added only if the room

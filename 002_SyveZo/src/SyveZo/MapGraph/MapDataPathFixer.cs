@@ -92,10 +92,6 @@ namespace SyveZo.MapGraph {
             }
 
 
-            // Reset here so that only the route found by the final walk is shown in the path
-            // colour.
-            mapData.Rooms.ForEach(x => x.IsTest = false);
-
             // The preview texture is only drawn when no current room is set; the output MapData is
             // the same in both branches.
             if (mapData.CurrentRoom == null) {
