@@ -11,13 +11,13 @@ using UnityEngine;
 /// </summary>
 public class LevelScene
 {
-    public static readonly Vector2Int[] MapNodes = { new Vector2Int(0, 0), new Vector2Int(-2, 3), new Vector2Int(2, 3), new Vector2Int(0, 6), new Vector2Int(4, 6) };
+    // The reward node has no path: it stands on the centre point of the path Hard -> Boss.
+    public static readonly Vector2Int[] MapNodes = { new Vector2Int(0, 0), new Vector2Int(-2, 3), new Vector2Int(2, 3), new Vector2Int(0, 6), new Vector2Int(1, 4) };
     public static readonly string[] MapTags = { "Basic", "Basic", "Hard", "Boss", "RewardShop" };
     public static readonly Pair<Vector2Int>[] MapPaths =
     {
         new Pair<Vector2Int>(MapNodes[0], MapNodes[1]), new Pair<Vector2Int>(MapNodes[0], MapNodes[2]),
-        new Pair<Vector2Int>(MapNodes[1], MapNodes[3]), new Pair<Vector2Int>(MapNodes[2], MapNodes[3]),
-        new Pair<Vector2Int>(MapNodes[2], MapNodes[4])
+        new Pair<Vector2Int>(MapNodes[1], MapNodes[3]), new Pair<Vector2Int>(MapNodes[2], MapNodes[3])
     };
 
     // Assets
@@ -83,7 +83,7 @@ public class LevelScene
         var world = ScriptableObject.CreateInstance<World>();
         world.levels.Add(NewLevel("Level_Start", Level.LevelType.Start, Level.LevelType.None, Level.LevelType.None));
         world.levels.Add(NewLevel("Level_Basic", Level.LevelType.Basic, Level.LevelType.Basic, Level.LevelType.None));
-        world.levels.Add(NewLevel("Level_Hard", Level.LevelType.Hard, Level.LevelType.Basic, Level.LevelType.Basic));
+        world.levels.Add(NewLevel("Level_Hard", Level.LevelType.Hard, Level.LevelType.Basic, Level.LevelType.None));
         world.levels.Add(NewLevel("Level_Boss", Level.LevelType.Boss, Level.LevelType.None, Level.LevelType.None));
         gameWorlds = ScriptableObject.CreateInstance<GameWorlds>();
         gameWorlds.worlds.Add(world);

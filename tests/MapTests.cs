@@ -167,8 +167,8 @@ public class MapTests : GameTest
 
         var lines = scene.pathDrawer.transform.Cast<Transform>().Select(t => t.GetComponent<LineRenderer>()).ToList();
         Assert.Equal(LevelScene.MapPaths.Length, lines.Count);
-        Assert.Equal(new Vector3(2, 3, 0), lines[4].GetPosition(0));
-        Assert.Equal(new Vector3(4, 6, 0), lines[4].GetPosition(1));
+        Assert.Equal(new Vector3(2, 3, 0), lines[3].GetPosition(0));
+        Assert.Equal(new Vector3(0, 6, 0), lines[3].GetPosition(1));
     }
 
     [Fact]

@@ -82,6 +82,25 @@ public class PlayCardTests : GameTest
     }
 
     [Fact]
+    public void RightPortalsFromTheStartLeadThroughTheHardLevelToTheBossLevel()
+    {
+        var scene = StartLevel();
+        foreach (var next in new[] { "Level_Hard", "Level_Boss" })
+        {
+            RunUntil(() => scene.hand.cardsInHand.Count == 3 && scene.hand.cardsAll.TrueForAll(c => c.GetComponent<CardDisplay>().cardIsClickable));
+            Replace(scene, scene.portalPrefab, 0, 3, "ExitPortal");
+            scene.blocks[new Vector3(0, 0, 3)].name = "PortalExitRight";
+
+            Play(scene, CardIn(scene, scene.step));
+            Engine.RunFrame();
+            scene.rewardScreen.GetComponent<Reward>().OnContinueClicked();
+            Frames(2);
+
+            Assert.Equal(next, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+    }
+
+    [Fact]
     public void PlainCardStumblesAgainstAWallAndLosesHealth()
     {
         var scene = StartWith(s => s.step, s => Replace(s, s.wallPrefab, 0, 3));
