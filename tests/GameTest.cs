@@ -80,8 +80,16 @@ public abstract class GameTest : IDisposable
         SceneManager.sceneLoaded += (loaded, mode) => scene.Build();
         scene.Build();
         arrange?.Invoke(scene);
-        RunUntil(() => scene.hand.cardsInHand.Count == scene.startingCards.Count && scene.hand.cardsAll.TrueForAll(c => c.GetComponent<CardDisplay>().cardIsClickable));
+        WaitForHand(scene);
         return scene;
+    }
+
+    /// <summary>
+    /// Runs frames until the level's starting hand is drawn and every card can be clicked.
+    /// </summary>
+    protected static void WaitForHand(LevelScene scene)
+    {
+        RunUntil(() => scene.hand.cardsInHand.Count == scene.startingCards.Count && scene.hand.cardsAll.TrueForAll(c => c.GetComponent<CardDisplay>().cardIsClickable));
     }
 
     protected static void Click(GameObject card)

@@ -87,7 +87,7 @@ public class PlayCardTests : GameTest
         var scene = StartLevel();
         foreach (var next in new[] { "Level_Hard", "Level_Boss" })
         {
-            RunUntil(() => scene.hand.cardsInHand.Count == 3 && scene.hand.cardsAll.TrueForAll(c => c.GetComponent<CardDisplay>().cardIsClickable));
+            WaitForHand(scene);
             Replace(scene, scene.portalPrefab, 0, 3, "ExitPortal");
             scene.blocks[new Vector3(0, 0, 3)].name = "PortalExitRight";
 

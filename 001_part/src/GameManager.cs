@@ -37,7 +37,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Lets the player place and walk the card's path; once walked, the card is discarded and the
-    /// turn ends. A cancelled card stays in the hand. A click while another card is placed is ignored.
+    /// turn ends. A cancelled card stays in the hand, and a click while a card is placed is ignored.
     /// </summary>
     public IEnumerator PlayCard(GameObject cardObject)
     {
