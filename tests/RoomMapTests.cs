@@ -69,6 +69,7 @@ public class RoomMapTests : GameTest
         graph.SetValue(fixer, "MapData", MapData(3));
         graph.SetValue(fixer, "Path Room Color", RoomMapGraph.VisitedColor);
         Run(graph);
+        Run(graph);
 
         var preview = (TextureData)typeof(MapDataPathFixer).GetField("textureData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fixer);
         Assert.Contains(preview.Colors, c => c.IsEqualTo(RoomMapGraph.VisitedColor));
@@ -127,7 +128,7 @@ public class RoomMapTests : GameTest
         Assert.Equal(new[] { new RectInt(0, 0, 54, 24) }, (RectInt[])Run(graph)["Rooms"]);
     }
 
-    private static MapData Grid(params Pair<Vector2Int>[] crossings)
+    private static MapData Grid(bool connect, params Pair<Vector2Int>[] crossings)
     {
         var graph = new Graph();
         var data = graph.Add(new MapDataCreation());
@@ -138,7 +139,7 @@ public class RoomMapTests : GameTest
         graph.SetValue(data, "Rooms", new[] { new RectInt(0, 0, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(0, 30, 24, 24), new RectInt(30, 30, 24, 24) });
         graph.SetValue(data, "Crossings", crossings);
         graph.SetValue(data, "Teleports", new[] { new Vector2Int(24, 5) });
-        if (crossings.Length == 0)
+        if (connect)
         {
             var connections = graph.Add(new MapDataConnectionsSetter());
             graph.Connect(data, "MapData", connections, "MapData");
@@ -154,7 +155,7 @@ public class RoomMapTests : GameTest
     [Fact]
     public void CrossingsBecomeExitsOnBothRoomsAndTeleportsMarkTheirRooms()
     {
-        var map = Grid(new Pair<Vector2Int>(new Vector2Int(24, 12), new Vector2Int(30, 12)));
+        var map = Grid(false, new Pair<Vector2Int>(new Vector2Int(24, 12), new Vector2Int(30, 12)));
 
         MapRoom.Exit there = map.Rooms[0].Exits.Single();
         MapRoom.Exit back = map.Rooms[1].Exits.Single();
@@ -170,13 +171,18 @@ public class RoomMapTests : GameTest
     [Fact]
     public void ConnectionsLinkNeighboursOfRoomsWithAtMostOneExit()
     {
-        var map = Grid();
+        var map = Grid(true);
         string Links(MapRoom room) => string.Join(",", room.Exits.Select(e => map.Rooms.IndexOf(e.ExitRoom)));
 
         Assert.Equal(new[] { "1,2", "0,3", "0,3", "1,2" }, map.Rooms.Select(Links));
         MapRoom.Exit right = map.Rooms[0].Exits[0];
         Assert.Equal(new Vector2Int(24, 12), right.EnterPosition);
         Assert.Equal(new Vector2Int(30, 12), right.ExitPosition);
+
+        // Every room already has two exits: no room qualifies, and the map data is still handed on.
+        map = Grid(true, new Pair<Vector2Int>(new Vector2Int(24, 12), new Vector2Int(30, 12)), new Pair<Vector2Int>(new Vector2Int(12, 24), new Vector2Int(12, 30)),
+            new Pair<Vector2Int>(new Vector2Int(42, 24), new Vector2Int(42, 30)), new Pair<Vector2Int>(new Vector2Int(24, 42), new Vector2Int(30, 42)));
+        Assert.Equal(new[] { "1,2", "0,3", "0,3", "1,2" }, map.Rooms.Select(Links));
     }
 
     [Fact]
@@ -200,6 +206,27 @@ public class RoomMapTests : GameTest
             MapRoom start = map.Rooms.Where(room => room.Bounds.y == 0).OrderBy(room => room.Bounds.x).Last();
             Assert.True(Reachable(start, map.Rooms.Single(room => room.POB != null)));
         }
+
+        // An inversed map, the boss at (30, 0): its neighbour (60, 0) loses its only exit and is
+        // linked up to the room above it.
+        var graph = new Graph();
+        var data = graph.Add(new MapDataCreation());
+        graph.SetValue(data, "IsInverse", true);
+        graph.SetValue(data, "Margin", 6);
+        graph.SetValue(data, "MapSize", new Vector2Int(90, 90));
+        graph.SetValue(data, "RoomsGridCount", 3);
+        graph.SetValue(data, "Rooms", new[] { new RectInt(0, 0, 24, 24), new RectInt(0, 60, 54, 24), new RectInt(60, 60, 24, 24), new RectInt(0, 30, 54, 24), new RectInt(60, 30, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(60, 0, 24, 24) });
+        graph.SetValue(data, "Crossings", new Pair<Vector2Int>[0]);
+        graph.SetValue(data, "Teleports", new Vector2Int[0]);
+        var connections = graph.Add(new MapDataConnectionsSetter());
+        graph.Connect(data, "MapData", connections, "MapData");
+        var fill = graph.Add(new MapDataFillPointsOfInterest());
+        graph.Connect(connections, "MapData", fill, "MapData");
+        graph.SetValue(fill, "MapGenerationSettings", settings);
+        graph.Output("MapData", fill, "MapData");
+        var inversed = (MapData)Run(graph)["MapData"];
+        Assert.Equal(new RectInt(30, 0, 24, 24), inversed.Rooms.Single(room => room.POB != null).Bounds);
+        Assert.Same(inversed.Rooms[4], inversed.Rooms[6].Exits.Single().ExitRoom);
     }
 
     [Fact]

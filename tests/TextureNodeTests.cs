@@ -45,15 +45,17 @@ public class TextureNodeTests : GameTest
     }
 
     [Fact]
-    public void AddTextureCopiesPixelsWithEveryChannelAboveZero()
+    public void AddTextureCopiesEveryNonTransparentPixel()
     {
-        var baseTexture = Texture(2, 1, Grass);
-        var added = Texture(2, 1, new Color32(5, 5, 5, 255));
-        added.Colors[1] = new Color32(0, 9, 9, 255);
+        var baseTexture = Texture(3, 1, Grass);
+        var added = Texture(3, 1, new Color32(5, 5, 5, 255));
+        added.Colors[1] = new Color32(255, 0, 0, 255);
+        added.Colors[2] = new Color32(9, 9, 9, 0);
 
         var result = (TextureData)Run(new AddTextureNode(), new Dictionary<string, object> { ["Texture"] = baseTexture, ["Add texture"] = added }, "Texture")["Texture"];
         Assert.True(result.Colors[0].IsEqualTo(new Color32(5, 5, 5, 255)));
-        Assert.True(result.Colors[1].IsEqualTo(Grass));
+        Assert.True(result.Colors[1].IsEqualTo(new Color32(255, 0, 0, 255)));
+        Assert.True(result.Colors[2].IsEqualTo(Grass));
 
         var other = (TextureData)Run(new AddTextureNode(), new Dictionary<string, object> { ["Texture"] = Texture(2, 1, Grass), ["Add texture"] = Texture(3, 1, White) }, "Texture")["Texture"];
         Assert.Equal(0, Count(other, White));

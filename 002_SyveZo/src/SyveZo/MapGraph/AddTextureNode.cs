@@ -30,9 +30,8 @@ namespace SyveZo.MapGraph
                 {
                     Color32 color = inputAddTexture.Colors[i];
                     
-                    // A pixel is copied only when all four channels are above zero, so a colour
-                    // with any channel at zero, pure red for example, is skipped.
-                    if (color.a > 0 && color.r > 0 && color.g > 0 && color.b > 0)
+                    // A pixel is copied when it is not fully transparent, whatever its colour.
+                    if (color.a > 0)
                     {
                         inputTexture.Colors[i] = inputAddTexture.Colors[i];
                     }

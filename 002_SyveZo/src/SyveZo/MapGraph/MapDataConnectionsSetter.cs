@@ -45,15 +45,14 @@ namespace SyveZo.MapGraph
                     rooms,
                     mapData.IsInversed);
 
+            // The output is set whether or not any room qualifies below.
+            mapDataOut.Set(() => mapDataCopy);
+
             // The filter is evaluated lazily, one room at a time. A room that gains exits earlier
             // in the loop (as a neighbour) is checked with its updated exit count.
             foreach (var room in mapDataCopy.Rooms
                 .Where(room => room.Exits.Count <= 1 && room.POB == null))
             {
-                // The output is set inside the loop, so it is assigned only when at least one room
-                // qualifies. If no room qualifies, mapDataOut is never set in this call.
-                mapDataOut.Set(() => mapDataCopy);
-
                 // This may add exits to neighbours that have more exits or are not yet visited.
                 // Every link is written on both rooms so the connection stays two-way.
                 ConnectRoomWithOthers(room, mapDataCopy);

@@ -64,12 +64,16 @@ namespace SyveZo.MapGraph
                 room.Exits.Remove(removingExit);
 
                 // A neighbour left with no exits after losing the boss link is reconnected to the
-                // nearest room below it so it stays reachable.
+                // nearest room away from the boss, below it or, on an inversed map, above it, so it
+                // stays reachable.
                 if(room.Exits.Count == 0)
                 {
                     var lowerRoom = FindLowerRoom(mapData, room);
+                    var upperRoom = FindUpperRoom(mapData, room);
 
-                    if(lowerRoom != null)
+                    if(mapData.IsInversed && upperRoom != null)
+                        ConnectToUpperRoom(room, upperRoom, mapData);
+                    else if(!mapData.IsInversed && lowerRoom != null)
                         ConnectToLowerRoom(room, lowerRoom, mapData);
                 }
 

@@ -58,7 +58,9 @@ namespace SyveZo.MapGraph {
             otherStartRoom = mapData.Rooms.First(x => x.POB != null);
 
             // Depth-first walk from startRoom sets isFinished once any room with a POB is reached,
-            // and marks every room on that route with IsTest.
+            // and marks every room on that route with IsTest. Each run starts it afresh.
+            isFinished = false;
+            visitedRooms.Clear();
             GoInRoom(startRoom);
 
             // Adds a missing door below the current anchor room, re-runs the walk from startRoom,

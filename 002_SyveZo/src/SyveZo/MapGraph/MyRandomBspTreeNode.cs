@@ -108,7 +108,7 @@ namespace SyveZo.MapGraph
             for (var i = 1; i < width; i++)
             {
                 if (rooms[x + i, y] > 0)
-                    width = i - 1;
+                    width = i;
             }
             
             if(width == 0) 
@@ -124,7 +124,7 @@ namespace SyveZo.MapGraph
             for (var i = 1; i < height; i++)
             {
                 if (rooms[x, y + i] > 0)
-                    height = i - 1;
+                    height = i;
             }
             
             if(height == 0) 
@@ -148,7 +148,7 @@ namespace SyveZo.MapGraph
             for (var i = 1; i < width; i++)
             {
                 if (rooms[x + i, y] > 0)
-                    width = i - 1;
+                    width = i;
             }
             
             // A width of at least one is kept so that the row scan always advances.
@@ -160,7 +160,7 @@ namespace SyveZo.MapGraph
                 for (var j = 1; j < height; j++)
                 {
                     if (rooms[x + i, y + j] > 0)
-                        height = j - 1;
+                        height = j;
                 }
                 
                 if(height == 0) 

@@ -65,6 +65,7 @@ namespace SyveZo.MapGraph
             // A fresh TextureData receives the edited pixels and becomes the output.
             textureData = instance.Get<TextureData>();
             TextureData.CreateFromTexture(textureData, texture);
+            UnityEngine.Object.Destroy(texture);
 
             textureOut.Set(() => textureData);
         }

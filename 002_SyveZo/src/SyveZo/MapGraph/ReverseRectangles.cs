@@ -33,9 +33,10 @@ namespace SyveZo.MapGraph
             bool inverseY = isInverseYIn.Get<bool>();
             rectangles = rectanglesIn.Get<RectInt[]>();
 
-            // The extent is taken from the input itself, so an empty array throws here.
-            Height = rectangles.Max(x => x.yMax);
-            Width = rectangles.Max(x => x.xMax);
+            // The extent is taken from the input itself; an empty array has an extent of zero and
+            // is passed on empty.
+            Height = rectangles.DefaultIfEmpty().Max(x => x.yMax);
+            Width = rectangles.DefaultIfEmpty().Max(x => x.xMax);
             
             for (int i = 0; i < rectangles.Length; i++)
             {
