@@ -225,18 +225,19 @@ public class LevelScene
     }
 
     /// <summary>
-    /// A flat placeholder for the controller's mesh: the vertices the guide reads (0 right, 10 bottom,
-    /// 60 left, 110 top, 120 middle) and the four triangles between them, one a screen side.
+    /// A flat placeholder for the controller's mesh: the corners the guide reads (0 right, 10 bottom,
+    /// 60 left, 110 top) around the middle vertex 120, and the four triangles from the middle, one a
+    /// screen side.
     /// </summary>
     private static Mesh ControllerMesh()
     {
         var vertices = new Vector3[121];
         vertices[0] = new Vector3(1, 0, -1);
         vertices[10] = new Vector3(-1, 0, -1);
-        vertices[60] = Vector3.zero;
+        vertices[60] = new Vector3(-1, 0, 1);
         vertices[110] = new Vector3(1, 0, 1);
-        vertices[120] = new Vector3(-1, 0, 1);
-        return new Mesh { vertices = vertices, triangles = new[] { 60, 0, 110, 60, 110, 120, 60, 120, 10, 60, 10, 0 } };
+        vertices[120] = Vector3.zero;
+        return new Mesh { vertices = vertices, triangles = new[] { 120, 0, 110, 120, 110, 60, 120, 60, 10, 120, 10, 0 } };
     }
 
     private static GameObject Block(string name, float height, string tag)

@@ -64,10 +64,10 @@ public class MapTests : GameTest
         Input.SetKey(KeyCode.Z, true);
         Engine.RunFrame();
         Input.SetKey(KeyCode.Z, false);
-        Assert.Equal(30, scene.mapCamera.fieldOfView);
+        Assert.Equal(60, scene.mapCamera.fieldOfView);
         Input.SetKey(KeyCode.Z, true);
         Engine.RunFrame();
-        Assert.Equal(60, scene.mapCamera.fieldOfView);
+        Assert.Equal(30, scene.mapCamera.fieldOfView);
     }
 
     [Fact]

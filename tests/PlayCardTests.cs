@@ -139,6 +139,22 @@ public class PlayCardTests : GameTest
     }
 
     [Fact]
+    public void ClimbCardClimbsOverAThinWallAndDropsBehindIt()
+    {
+        var scene = StartWith(s => s.climber, s =>
+        {
+            var fence = Object.Instantiate(s.wallPrefab, new Vector3(0, 0, 3), Quaternion.identity).GetComponent<BoxCollider>();
+            fence.size = new Vector3(1, 4, 0.1f);
+            fence.center = new Vector3(0, 2, -0.45f);
+        });
+
+        Play(scene, scene.hand.cardsInHand[0]);
+
+        Assert.Equal(new Vector3(0, 1, 3), scene.player.transform.position);
+        Assert.Equal(10, scene.gameManager.health);
+    }
+
+    [Fact]
     public void LadderIsClimbedAndSteppedOver()
     {
         var scene = StartWith(s => LevelScene.NewCard("Three Steps", null, false, false, false, Direction.Up, Direction.Up, Direction.Up), s => Replace(s, s.wallPrefab, 0, 3, "Ladder"));
@@ -200,6 +216,7 @@ public class PlayCardTests : GameTest
     [InlineData(0.5f, 0.2f, 2, 1)]
     [InlineData(-0.5f, 0.2f, -2, 1)]
     [InlineData(0.2f, 0.5f, 0, -1)]
+    [InlineData(0.3f, -0.5f, 0, 3)]
     public void MouseSideOfTheControllerTurnsThePath(float mouseX, float mouseZ, int x, int z)
     {
         var scene = StartWith(s => s.step, s => s.PlaceBlock(s.blockPrefab, 0, 0, -1));
@@ -243,6 +260,20 @@ public class PlayCardTests : GameTest
         scene.guide.RotateMovementLeft();
         Confirm(scene);
         Assert.Equal(new Vector3(-1, 1, 2), scene.player.transform.position);
+    }
+
+    [Fact]
+    public void FlippedStepBackFacesTheWayItGoes()
+    {
+        var scene = StartWith(s => LevelScene.NewCard("U Turn", null, false, false, false, Direction.Up, Direction.Right, Direction.Down), s => Replace(s, s.wallPrefab, -1, 3));
+        Pick(scene, scene.hand.cardsInHand[0]);
+        Input.SetKey(KeyCode.F, true);
+        Engine.RunFrame();
+        Input.SetKey(KeyCode.F, false);
+        Confirm(scene);
+
+        Assert.Equal(new Vector3(-1, 1, 1), scene.player.transform.position);
+        Assert.Equal(10, scene.gameManager.health);
     }
 
     [Fact]

@@ -28,6 +28,11 @@ public class GetMapOutputParameters : MonoBehaviour
         scriptGraphRunner.OnProcessed += Processed;
     }
 
+    private void OnDestroy()
+    {
+        scriptGraphRunner.OnProcessed -= Processed;
+    }
+
     private void Processed(IReadOnlyDictionary<string, object> outputParameters)
     {
         //If the game manager does not have a map then make one

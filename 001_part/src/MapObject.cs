@@ -85,10 +85,12 @@ public class MapObject
                 Debug.Log(e.ToString());
                
             }
-            rewards = new List<Vector2Int>();
-            foreach (Tuple<Level.LevelType, Vector2Int> exit in exits) {
-                rewards.Add(rewardLocation(exit.Item2));
-            }
+        }
+
+        // The midpoint of each exit's path, where a reward node can stand.
+        rewards = new List<Vector2Int>();
+        foreach (Tuple<Level.LevelType, Vector2Int> exit in exits) {
+            rewards.Add(rewardLocation(exit.Item2));
         }
 
         if (levelType != Level.LevelType.None) {

@@ -17,6 +17,11 @@ public class PathDrawer : MonoBehaviour
         runner.OnProcessed += OnProcessed;
     }
 
+    void OnDestroy()
+    {
+        runner.OnProcessed -= OnProcessed;
+    }
+
     // This is mostly for debugging, shows the path lines.
     private void OnProcessed(IReadOnlyDictionary<string, object> result)
     {

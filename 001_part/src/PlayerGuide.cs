@@ -332,12 +332,12 @@ public class PlayerGuide : MonoBehaviour
                 else if (move.z == 1)
                 {
                     flippedMoves.Add(move);
-                    flippedRots.Add(currentRot);
+                    flippedRots.Add(new Vector3(0, 0, 0));
                 }
                 else if (move.z == -1)
                 {
                     flippedMoves.Add(move);
-                    flippedRots.Add(currentRot);
+                    flippedRots.Add(new Vector3(0, 180, 0));
                 }
             }
             else if (currentRot.y == 90 || currentRot.y == -90)
@@ -355,12 +355,12 @@ public class PlayerGuide : MonoBehaviour
                 else if (move.x == 1)
                 {
                     flippedMoves.Add(move);
-                    flippedRots.Add(currentRot);
+                    flippedRots.Add(new Vector3(0, 90, 0));
                 }
                 else if (move.x == -1)
                 {
                     flippedMoves.Add(move);
-                    flippedRots.Add(currentRot);
+                    flippedRots.Add(new Vector3(0, -90, 0));
                 }
             }
             // Reassigned on every pass, so after the loop both fields point at the fully built
@@ -368,8 +368,8 @@ public class PlayerGuide : MonoBehaviour
             rotationForPlayerMovements = flippedRots;
             Movements = flippedMoves;
         }
-        // Keeps OriginalMovements mirrored in x so that later mouse rotations keep the flip. This
-        // matches only the 0/180 case of the branch above.
+        // Mirrors OriginalMovements the same way, across the axis of its first step, so that later
+        // mouse rotations keep the flip.
         ChangeOriginalMovements();
         MoveGuide();
     }
@@ -419,12 +419,12 @@ public class PlayerGuide : MonoBehaviour
                     else if (move.z == 1)
                     {
                         flippedMoves.Add(move);
-                        flippedRots.Add(currentRot);
+                        flippedRots.Add(new Vector3(0, 0, 0));
                     }
                     else if (move.z == -1)
                     {
                         flippedMoves.Add(move);
-                        flippedRots.Add(currentRot);
+                        flippedRots.Add(new Vector3(0, 180, 0));
                     }
                 }
                 else if (currentRot.y == 90 || currentRot.y == -90)
@@ -442,12 +442,12 @@ public class PlayerGuide : MonoBehaviour
                     else if (move.x == 1)
                     {
                         flippedMoves.Add(move);
-                        flippedRots.Add(currentRot);
+                        flippedRots.Add(new Vector3(0, 90, 0));
                     }
                     else if (move.x == -1)
                     {
                         flippedMoves.Add(move);
-                        flippedRots.Add(currentRot);
+                        flippedRots.Add(new Vector3(0, -90, 0));
                     }
                 }
             }
@@ -828,7 +828,7 @@ public class PlayerGuide : MonoBehaviour
 
     /// <summary>
     /// Climbs while a wall is ahead. Something overhead stops the climb as a stumble. At the top it
-    /// steps over by the move and lands on the floor within 2 units.
+    /// steps over by the move and lands on the floor within 2 units, if there is one.
     /// </summary>
     public void ClimbWall(Vector3 move)
     {
@@ -873,9 +873,13 @@ public class PlayerGuide : MonoBehaviour
 
                 Ray floorRay = new Ray(transform.position, transform.TransformDirection(Vector3.down));
                 RaycastHit floor;
-                Physics.Raycast(floorRay, out floor, 2f, layerMask);
-                MovementBlocks.Add(floor.transform.gameObject);
-                AddPathMarker(floor.transform.gameObject, activeBlockPathObject, 0, new Vector3(0, 0, 0));
+                // With no floor within 2 the path ends over the drop; the walk then settles the
+                // player onto the floor below.
+                if (Physics.Raycast(floorRay, out floor, 2f, layerMask))
+                {
+                    MovementBlocks.Add(floor.transform.gameObject);
+                    AddPathMarker(floor.transform.gameObject, activeBlockPathObject, 0, new Vector3(0, 0, 0));
+                }
                 loop = false;
             }
             //----------------------------------------------------------------------------------------------------------------------------------------------------
@@ -897,8 +901,7 @@ public class PlayerGuide : MonoBehaviour
 
     /// <summary>
     /// Expects 8 floats: three triangle corners, then the test point. The point is inside when the
-    /// three sub-triangles add up to the whole. This uses an exact double equality, so a float
-    /// rounding difference can make an inside point fail.
+    /// three sub-triangles add up to the whole, within a small tolerance for float rounding.
     /// </summary>
     static bool IsInside(float[] array)
     {
@@ -912,7 +915,7 @@ public class PlayerGuide : MonoBehaviour
         double areaTri3 = Area(tri3[0], tri3[1], tri3[2], tri3[3], tri3[4], tri3[5]);
         double areaTri4 = Area(tri4[0], tri4[1], tri4[2], tri4[3], tri4[4], tri4[5]);
 
-        return areaTri1 == (areaTri2 + areaTri3 + areaTri4);
+        return Math.Abs(areaTri1 - (areaTri2 + areaTri3 + areaTri4)) < 0.0001;
     }
 
     /// <summary>
@@ -951,8 +954,8 @@ public class PlayerGuide : MonoBehaviour
             float middleZ = middlePos.z;
 
             float[] left = new float[] { middleX, middleZ, botX, botZ, leftX, leftZ, mouseX, mouseZ };
-            float[] right = new float[] { rightX, rightZ, topX, topZ, leftX, leftZ, mouseX, mouseZ };
-            float[] bottom = new float[] { rightX, rightZ, botX, botZ, leftX, leftZ, mouseX, mouseZ };
+            float[] right = new float[] { rightX, rightZ, topX, topZ, middleX, middleZ, mouseX, mouseZ };
+            float[] bottom = new float[] { rightX, rightZ, botX, botZ, middleX, middleZ, mouseX, mouseZ };
             float[] top = new float[] { topX, topZ, middleX, middleZ, leftX, leftZ, mouseX, mouseZ };
 
             if (IsInside(left))
@@ -1191,7 +1194,11 @@ public class PlayerGuide : MonoBehaviour
         List<Vector3> tempOrgMove = new List<Vector3>(); //make a new list to hold rotated movements
         foreach (Vector3 move in OriginalMovements)
         {
-            if (move.x == 1)
+            if (OriginalMovements[0].x != 0)
+            {
+                tempOrgMove.Add(new Vector3(move.x, 0, -move.z));
+            }
+            else if (move.x == 1)
             {
                 tempOrgMove.Add(new Vector3(-1, 0, 0));
             }

@@ -50,11 +50,11 @@ public class ScrollMapCamera : MonoBehaviour
 
             if (isZoomedIn)
             {
-                mapCamera.fieldOfView = zoomOutValue;
+                mapCamera.fieldOfView = zoomInValue;
             }
             else
             {
-                mapCamera.fieldOfView = zoomInValue;
+                mapCamera.fieldOfView = zoomOutValue;
             }
         }
     }
