@@ -17,6 +17,13 @@ public class PlayCardTests : GameTest
         }
     }
 
+    private static void PressF()
+    {
+        Input.SetKey(KeyCode.F, true);
+        Engine.RunFrame();
+        Input.SetKey(KeyCode.F, false);
+    }
+
     private static void Remove(LevelScene scene, int x, int z)
     {
         Object.Destroy(scene.blocks[new Vector3(x, 0, z)]);
@@ -245,9 +252,7 @@ public class PlayCardTests : GameTest
     {
         var scene = StartWith(s => s.turn);
         Pick(scene, scene.hand.cardsInHand[0]);
-        Input.SetKey(KeyCode.F, true);
-        Engine.RunFrame();
-        Input.SetKey(KeyCode.F, false);
+        PressF();
         Confirm(scene);
         Assert.Equal(new Vector3(-1, 1, 2), scene.player.transform.position);
 
@@ -267,9 +272,7 @@ public class PlayCardTests : GameTest
     {
         var scene = StartWith(s => LevelScene.NewCard("U Turn", null, false, false, false, Direction.Up, Direction.Right, Direction.Down), s => Replace(s, s.wallPrefab, -1, 3));
         Pick(scene, scene.hand.cardsInHand[0]);
-        Input.SetKey(KeyCode.F, true);
-        Engine.RunFrame();
-        Input.SetKey(KeyCode.F, false);
+        PressF();
         Confirm(scene);
 
         Assert.Equal(new Vector3(-1, 1, 1), scene.player.transform.position);

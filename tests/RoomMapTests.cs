@@ -128,17 +128,26 @@ public class RoomMapTests : GameTest
         Assert.Equal(new[] { new RectInt(0, 0, 54, 24) }, (RectInt[])Run(graph)["Rooms"]);
     }
 
+    /// <summary>
+    /// A map-data node on a square map of count by count cells of 30, rooms 6 apart.
+    /// </summary>
+    private static MapDataCreation Data(Graph graph, bool inverse, int count, RectInt[] rooms, Pair<Vector2Int>[] crossings, Vector2Int[] teleports)
+    {
+        var data = graph.Add(new MapDataCreation());
+        graph.SetValue(data, "IsInverse", inverse);
+        graph.SetValue(data, "Margin", 6);
+        graph.SetValue(data, "MapSize", new Vector2Int(30 * count, 30 * count));
+        graph.SetValue(data, "RoomsGridCount", count);
+        graph.SetValue(data, "Rooms", rooms);
+        graph.SetValue(data, "Crossings", crossings);
+        graph.SetValue(data, "Teleports", teleports);
+        return data;
+    }
+
     private static MapData Grid(bool connect, params Pair<Vector2Int>[] crossings)
     {
         var graph = new Graph();
-        var data = graph.Add(new MapDataCreation());
-        graph.SetValue(data, "IsInverse", false);
-        graph.SetValue(data, "Margin", 6);
-        graph.SetValue(data, "MapSize", new Vector2Int(60, 60));
-        graph.SetValue(data, "RoomsGridCount", 2);
-        graph.SetValue(data, "Rooms", new[] { new RectInt(0, 0, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(0, 30, 24, 24), new RectInt(30, 30, 24, 24) });
-        graph.SetValue(data, "Crossings", crossings);
-        graph.SetValue(data, "Teleports", new[] { new Vector2Int(24, 5) });
+        var data = Data(graph, false, 2, new[] { new RectInt(0, 0, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(0, 30, 24, 24), new RectInt(30, 30, 24, 24) }, crossings, new[] { new Vector2Int(24, 5) });
         if (connect)
         {
             var connections = graph.Add(new MapDataConnectionsSetter());
@@ -210,14 +219,8 @@ public class RoomMapTests : GameTest
         // An inversed map, the boss at (30, 0): its neighbour (60, 0) loses its only exit and is
         // linked up to the room above it.
         var graph = new Graph();
-        var data = graph.Add(new MapDataCreation());
-        graph.SetValue(data, "IsInverse", true);
-        graph.SetValue(data, "Margin", 6);
-        graph.SetValue(data, "MapSize", new Vector2Int(90, 90));
-        graph.SetValue(data, "RoomsGridCount", 3);
-        graph.SetValue(data, "Rooms", new[] { new RectInt(0, 0, 24, 24), new RectInt(0, 60, 54, 24), new RectInt(60, 60, 24, 24), new RectInt(0, 30, 54, 24), new RectInt(60, 30, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(60, 0, 24, 24) });
-        graph.SetValue(data, "Crossings", new Pair<Vector2Int>[0]);
-        graph.SetValue(data, "Teleports", new Vector2Int[0]);
+        var data = Data(graph, true, 3, new[] { new RectInt(0, 0, 24, 24), new RectInt(0, 60, 54, 24), new RectInt(60, 60, 24, 24), new RectInt(0, 30, 54, 24), new RectInt(60, 30, 24, 24), new RectInt(30, 0, 24, 24), new RectInt(60, 0, 24, 24) },
+            new Pair<Vector2Int>[0], new Vector2Int[0]);
         var connections = graph.Add(new MapDataConnectionsSetter());
         graph.Connect(data, "MapData", connections, "MapData");
         var fill = graph.Add(new MapDataFillPointsOfInterest());

@@ -68,13 +68,12 @@ namespace SyveZo.MapGraph
                 // stays reachable.
                 if(room.Exits.Count == 0)
                 {
-                    var lowerRoom = FindLowerRoom(mapData, room);
-                    var upperRoom = FindUpperRoom(mapData, room);
+                    var nextRoom = mapData.IsInversed ? FindUpperRoom(mapData, room) : FindLowerRoom(mapData, room);
 
-                    if(mapData.IsInversed && upperRoom != null)
-                        ConnectToUpperRoom(room, upperRoom, mapData);
-                    else if(!mapData.IsInversed && lowerRoom != null)
-                        ConnectToLowerRoom(room, lowerRoom, mapData);
+                    if(nextRoom != null && mapData.IsInversed)
+                        ConnectToUpperRoom(room, nextRoom, mapData);
+                    else if(nextRoom != null)
+                        ConnectToLowerRoom(room, nextRoom, mapData);
                 }
 
                 pobRoom.Exits.Remove(exit);
